@@ -68,7 +68,6 @@ namespace Veridis.Biometric
                 listener.OnSampleAcquired(this, new BiometricSample(File.ReadAllBytes(touches[i])));
                 listener.OnBiometricFeatureLost(this);
             }
-            _reading = false;
         }
 
         public void StopReader(ICaptureListener listener)
