@@ -140,6 +140,8 @@ namespace EvroTia
         public void Start(int operacao)
         {
             Operacao = operacao;
+            _merge = null;
+            _coletado = 0;
             BiometricCapture.StartSDK(this);
         }
 
@@ -170,7 +172,7 @@ namespace EvroTia
                     Digital = _merge.GetTemplate(BiometricTemplateFormat.Standard).Base64TemplateEncode();
                 }
             }
-            else
+            else if (_template != null)
             {
                 Digital = _template.Base64TemplateEncode();
                 device.StopReader(this);

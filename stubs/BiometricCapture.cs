@@ -1,5 +1,6 @@
 // Stand-in for the Veridis biometric SDK and its fingerprint reader: the reader takes
-// each file of the folder that VERIDIS_READER names, in name order, as one finger touch.
+// each file of the folder that VERIDIS_READER names, in name order, as one finger touch;
+// an empty file is a finger lifted before a sample was acquired.
 using System;
 using System.IO;
 
@@ -64,8 +65,12 @@ namespace Veridis.Biometric
             _reading = true;
             for (int i = 0; i < touches.Length && _reading; i++)
             {
+                byte[] touch = File.ReadAllBytes(touches[i]);
                 listener.OnBiometricFeatureDetected(this);
-                listener.OnSampleAcquired(this, new BiometricSample(File.ReadAllBytes(touches[i])));
+                if (touch.Length > 0)
+                {
+                    listener.OnSampleAcquired(this, new BiometricSample(touch));
+                }
                 listener.OnBiometricFeatureLost(this);
             }
         }

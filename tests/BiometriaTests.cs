@@ -18,7 +18,7 @@ namespace EvroTia.Tests
             return toque;
         }
 
-        private static Biometria Ler(int operacao, params byte[][] toques)
+        private static Biometria Ler(Biometria biometria, int operacao, params byte[][] toques)
         {
             string leitor = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(leitor);
@@ -27,7 +27,6 @@ namespace EvroTia.Tests
                 File.WriteAllBytes(Path.Combine(leitor, "toque" + i), toques[i]);
             }
             Environment.SetEnvironmentVariable("VERIDIS_READER", leitor);
-            Biometria biometria = new Biometria();
             biometria.Start(operacao);
             biometria.Stop();
             Directory.Delete(leitor, true);
@@ -37,7 +36,7 @@ namespace EvroTia.Tests
         [Fact]
         public void ColetarGivesTheTemplateOfOneTouch()
         {
-            Biometria biometria = Ler((int)Biometria.enumOperacao.Coletar, Dedo);
+            Biometria biometria = Ler(new Biometria(), (int)Biometria.enumOperacao.Coletar, new byte[0], Dedo);
 
             Assert.Equal(Convert.ToBase64String(Dedo), biometria.Digital);
             Assert.False(biometria.Lido);
@@ -46,7 +45,7 @@ namespace EvroTia.Tests
         [Fact]
         public void GravarEnrolsAFingerFromThreeTouches()
         {
-            Biometria gravada = Ler((int)Biometria.enumOperacao.Gravar, Toque(0), Toque(4), Toque(-4));
+            Biometria gravada = Ler(new Biometria(), (int)Biometria.enumOperacao.Gravar, Toque(0), Toque(4), Toque(-4));
             Assert.True(gravada.Lido);
             Assert.NotNull(gravada.Digital);
 
@@ -54,8 +53,9 @@ namespace EvroTia.Tests
             biometria.AddToCompare(7, gravada.Digital);
             Assert.Equal(7, biometria.Comparar(Convert.ToBase64String(Toque(2))));
             Assert.Equal(-1, biometria.Comparar(Convert.ToBase64String(OutroDedo)));
+            Assert.Equal(Convert.ToBase64String(OutroDedo), Ler(gravada, (int)Biometria.enumOperacao.Gravar, OutroDedo, OutroDedo, OutroDedo).Digital);
 
-            Assert.Null(Ler((int)Biometria.enumOperacao.Gravar, Toque(0), Toque(4)).Digital);
+            Assert.Null(Ler(new Biometria(), (int)Biometria.enumOperacao.Gravar, Toque(0), Toque(4)).Digital);
         }
 
         [Fact]
