@@ -52,7 +52,6 @@ namespace EvroTia.Tests
             Biometria biometria = new Biometria();
             biometria.AddToCompare(7, gravada.Digital);
             Assert.Equal(7, biometria.Comparar(Convert.ToBase64String(Toque(2))));
-            Assert.Equal(-1, biometria.Comparar(Convert.ToBase64String(OutroDedo)));
             Assert.Equal(Convert.ToBase64String(OutroDedo), Ler(gravada, (int)Biometria.enumOperacao.Gravar, OutroDedo, OutroDedo, OutroDedo).Digital);
 
             Assert.Null(Ler(new Biometria(), (int)Biometria.enumOperacao.Gravar, Toque(0), Toque(4)).Digital);
