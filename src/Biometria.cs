@@ -107,7 +107,7 @@ namespace EvroTia
 
         public int Comparar(string digital)
         {
-            int _registro = -1;
+            int registro = -1;
             try
             {
                 BiometricTemplate _scan = BiometricTemplate.Base64TemplateDecode(digital);
@@ -119,7 +119,7 @@ namespace EvroTia
 
                     if (identification.CompareTo(_templatedigital).Match == true)
                     {
-                        _registro = _itemdigital.Key;
+                        registro = _itemdigital.Key;
                         break;
                     }
                 }
@@ -129,7 +129,7 @@ namespace EvroTia
                 throw ex;
             }
 
-            return _registro;
+            return registro;
         }
 
         public void AddToCompare(int registro, string digital)
